@@ -39,20 +39,18 @@ public class InventoryGrid : MonoBehaviour
     }
 
     private List<Element> m_elements = new();
-    private Inventory m_inventory;
 
     // The host shows an inventory; returns how many no-portal marks are on.
     public int Show(Inventory inventory)
     {
-        m_inventory = inventory;
-        UpdateGui();
+        UpdateGui(inventory);
         return m_elements.Count(element => element.m_noteleport.enabled);
     }
 
-    private void UpdateGui()
+    private void UpdateGui(Inventory inventory)
     {
         m_elements.Clear();
-        foreach (var item in m_inventory.m_inventory)
+        foreach (var item in inventory.m_inventory)
             m_elements.Add(new Element { m_noteleport = { enabled = !item.m_shared.m_teleportable } });
     }
 }
