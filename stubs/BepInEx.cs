@@ -14,6 +14,7 @@ namespace BepInEx
     {
         public string GUID { get; } = GUID;
         public string Name { get; } = Name;
+        public string Version { get; } = Version;
     }
 
     public abstract class BaseUnityPlugin : UnityEngine.MonoBehaviour
